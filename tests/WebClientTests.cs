@@ -86,15 +86,38 @@ namespace CALRIBEX.LANVARO.Integration.Tests
         }
 
         [Fact]
-        public void PostWithNoReplyReturnsNullAndLogsFailure()
+        public void ErrorRepliesThatAreNotJsonAreLoggedAsFailure()
+        {
+            // The listener itself answers a host name other than its prefix's with an HTML page.
+            var client = new WebClient("Test", _endpoint, "secret");
+            var url = _endpoint.Replace("127.0.0.1", "localhost") + "/orders";
+
+            Assert.ThrowsAny<JsonException>(() => client.Post(url, new { }));
+            Assert.ThrowsAny<JsonException>(() => client.Put(url, new { }));
+            Assert.ThrowsAny<JsonException>(() => client.Get(url));
+            Assert.ThrowsAny<JsonException>(() => client.Delete(url));
+
+            var logs = EntityStore.Query<IntegrationLog>().ToList();
+            Assert.Equal(new[] { "POST", "PUT", "GET", "DELETE" }, logs.Select(l => l.Method));
+            Assert.All(logs, l => Assert.Equal(ResultStatus.Failure, l.Status));
+            Assert.All(logs, l => Assert.StartsWith("<h1>", l.Response));
+        }
+
+        [Fact]
+        public void CallsWithNoReplyLogFailureAndPostReturnsNull()
         {
             var url = $"http://127.0.0.1:{FreePort()}/orders";
+            var client = new WebClient("Test", url, "secret");
 
-            Assert.Null(new WebClient("Test", url, "secret").Post(url, new { }));
+            Assert.Null(client.Post(url, new { }));
+            Assert.IsType<WebException>(Assert.Throws<IntegrationException>(() => client.Put(url, new { })).InnerException);
+            Assert.IsType<WebException>(Assert.Throws<IntegrationException>(() => client.Get(url)).InnerException);
+            Assert.IsType<WebException>(Assert.Throws<IntegrationException>(() => client.Delete(url)).InnerException);
 
-            var log = Assert.Single(EntityStore.Query<IntegrationLog>());
-            Assert.Equal(ResultStatus.Failure, log.Status);
-            Assert.Null(log.Response);
+            var logs = EntityStore.Query<IntegrationLog>().ToList();
+            Assert.Equal(new[] { "POST", "PUT", "GET", "DELETE" }, logs.Select(l => l.Method));
+            Assert.All(logs, l => Assert.Equal(ResultStatus.Failure, l.Status));
+            Assert.All(logs, l => Assert.Null(l.Response));
         }
     }
 }

@@ -53,10 +53,10 @@ namespace CALRIBEX.LANVARO.Integration.Client
                     string response = ex.Response != null ? new StreamReader(ex.Response.GetResponseStream()).ReadToEnd() : null;
                     if (response != null)
                     {
-                        var responseObject = JsonConvert.DeserializeObject<dynamic>(response);
-                        // Logged before ProcessError because ProcessError always throws, and the
-                        // failure entry would otherwise never be written.
+                        // Logged first because parsing throws on a reply that is not JSON and
+                        // ProcessError always throws, so the failure entry would otherwise never be written.
                         IntegrationLog.LogFailure(_module, Logging.CallDirection.Outgoing, "POST", url, data, response);
+                        var responseObject = JsonConvert.DeserializeObject<dynamic>(response);
                         this.ProcessError(responseObject);
                         return responseObject;
                     }
@@ -83,11 +83,17 @@ namespace CALRIBEX.LANVARO.Integration.Client
                     IntegrationLog.LogSuccess(_module, Logging.CallDirection.Outgoing, "PUT", url, data, response);
                     return responseObject;
                 }
+                catch (WebException ex) when (ex.Response == null)
+                {
+                    // No reply was received, such as a connection failure.
+                    IntegrationLog.LogFailure(_module, Logging.CallDirection.Outgoing, "PUT", url, data, null);
+                    throw new IntegrationException(ex.Message, ex);
+                }
                 catch (WebException ex)
                 {
                     string response = new StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
-                    var responseObject = JsonConvert.DeserializeObject<dynamic>(response);
                     IntegrationLog.LogFailure(_module, Logging.CallDirection.Outgoing, "PUT", url, data, response);
+                    var responseObject = JsonConvert.DeserializeObject<dynamic>(response);
                     this.ProcessError(responseObject);
                     return responseObject;
                 }
@@ -108,11 +114,17 @@ namespace CALRIBEX.LANVARO.Integration.Client
                     IntegrationLog.LogSuccess(_module, Logging.CallDirection.Outgoing, "GET", url, String.Empty, response);
                     return responseObject;
                 }
+                catch (WebException ex) when (ex.Response == null)
+                {
+                    // No reply was received, such as a connection failure.
+                    IntegrationLog.LogFailure(_module, Logging.CallDirection.Outgoing, "GET", url, String.Empty, null);
+                    throw new IntegrationException(ex.Message, ex);
+                }
                 catch (WebException ex)
                 {
                     string response = new StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
-                    var responseObject = JsonConvert.DeserializeObject<dynamic>(response);
                     IntegrationLog.LogFailure(_module, Logging.CallDirection.Outgoing, "GET", url, String.Empty, response);
+                    var responseObject = JsonConvert.DeserializeObject<dynamic>(response);
                     this.ProcessError(responseObject);
                     return responseObject;
                 }
@@ -148,6 +160,12 @@ namespace CALRIBEX.LANVARO.Integration.Client
                         }
                     }
                 }
+                catch (WebException ex) when (ex.Response == null)
+                {
+                    // No reply was received, such as a connection failure.
+                    IntegrationLog.LogFailure(_module, Logging.CallDirection.Outgoing, "DELETE", url, String.Empty, null);
+                    throw new IntegrationException(ex.Message, ex);
+                }
                 catch (WebException ex)
                 {
                     using (Stream dataStream = ((HttpWebResponse)ex.Response).GetResponseStream())
@@ -157,8 +175,8 @@ namespace CALRIBEX.LANVARO.Integration.Client
                         {
                             // Read the content.  
                             string responseFromServer = reader.ReadToEnd();
-                            var responseObject = JsonConvert.DeserializeObject<dynamic>(responseFromServer);
                             IntegrationLog.LogFailure(_module, Logging.CallDirection.Outgoing, "DELETE", url, String.Empty, responseFromServer);
+                            var responseObject = JsonConvert.DeserializeObject<dynamic>(responseFromServer);
                             this.ProcessError(responseObject);
                             return;
                         }
@@ -176,9 +194,10 @@ namespace CALRIBEX.LANVARO.Integration.Client
         /// </summary>
         void ProcessError(dynamic response)
         {
-            // Needs the reply shaped as {"errors":{"title":..,"details":..}}; for example, title
-            // "Not Found" and details "No order" give the message "Not Found:No order".
-            throw new IntegrationException(String.Format("{0}:{1}", response.errors.title, response.errors.details));
+            // Reads the reply shaped as {"errors":{"title":..,"details":..}}; for example, title
+            // "Not Found" and details "No order" give the message "Not Found:No order". An empty
+            // reply or one without that object leaves both parts empty.
+            throw new IntegrationException(String.Format("{0}:{1}", response?.errors?.title, response?.errors?.details));
         }
     }
 }
