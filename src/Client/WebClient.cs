@@ -39,7 +39,7 @@ namespace CALRIBEX.LANVARO.Integration.Client
                     client.Headers[HttpRequestHeader.ContentType] = "application/json";
                     // A non-success status code raises WebException, and the error body is read
                     // from ex.Response below.
-                    var response = (string)client.UploadString(url, "POST", data);
+                    var response = client.UploadString(url, "POST", data);
                     // Parsing comes before logging, so a reply that is not JSON throws
                     // JsonReaderException and no success entry is written.
                     var responseObject = JsonConvert.DeserializeObject<dynamic>(response);
@@ -78,7 +78,7 @@ namespace CALRIBEX.LANVARO.Integration.Client
                 {
                     client.Headers["api-key"] = _apiKey;
                     client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                    var response = (string)client.UploadString(url, "PUT", data);
+                    var response = client.UploadString(url, "PUT", data);
                     var responseObject = JsonConvert.DeserializeObject<dynamic>(response);
                     IntegrationLog.LogSuccess(_module, Logging.CallDirection.Outgoing, "PUT", url, data, response);
                     return responseObject;
@@ -108,7 +108,7 @@ namespace CALRIBEX.LANVARO.Integration.Client
                 {
                     client.Headers["api-key"] = _apiKey;
                     client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                    var response = (string)client.DownloadString(url);
+                    var response = client.DownloadString(url);
                     var responseObject = JsonConvert.DeserializeObject<dynamic>(response);
                     // GET has no body, so an empty string is logged in its place.
                     IntegrationLog.LogSuccess(_module, Logging.CallDirection.Outgoing, "GET", url, String.Empty, response);
@@ -139,14 +139,14 @@ namespace CALRIBEX.LANVARO.Integration.Client
                 {
                     // DELETE is sent through HttpWebRequest, with the key and content type set on
                     // the request itself.
-                    var request = (HttpWebRequest)WebRequest.Create(url);
+                    var request = WebRequest.Create(url);
                     request.Method = "DELETE";
                     request.ContentType = "application/json";
                     request.Headers["api-key"] = _apiKey;
 
                     // Get the stream containing content returned by the server.  
                     // The using block ensures the stream is automatically closed. 
-                    using (Stream dataStream = ((HttpWebResponse)request.GetResponse()).GetResponseStream())
+                    using (Stream dataStream = request.GetResponse().GetResponseStream())
                     {
                         // Open the stream using a StreamReader for easy access.  
                         using (StreamReader reader = new StreamReader(dataStream))
@@ -168,7 +168,7 @@ namespace CALRIBEX.LANVARO.Integration.Client
                 }
                 catch (WebException ex)
                 {
-                    using (Stream dataStream = ((HttpWebResponse)ex.Response).GetResponseStream())
+                    using (Stream dataStream = ex.Response.GetResponseStream())
                     {
                         // Open the stream using a StreamReader for easy access.  
                         using (StreamReader reader = new StreamReader(dataStream))
