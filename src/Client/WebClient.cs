@@ -133,53 +133,50 @@ namespace CALRIBEX.LANVARO.Integration.Client
 
         public virtual void Delete(string url)
         {
-            using (var client = new System.Net.WebClient())
+            try
             {
-                try
-                {
-                    // DELETE is sent through HttpWebRequest, with the key and content type set on
-                    // the request itself.
-                    var request = WebRequest.Create(url);
-                    request.Method = "DELETE";
-                    request.ContentType = "application/json";
-                    request.Headers["api-key"] = _apiKey;
+                // DELETE is sent through HttpWebRequest, with the key and content type set on
+                // the request itself.
+                var request = WebRequest.Create(url);
+                request.Method = "DELETE";
+                request.ContentType = "application/json";
+                request.Headers["api-key"] = _apiKey;
 
-                    // Get the stream containing content returned by the server.  
-                    // The using block ensures the stream is automatically closed. 
-                    using (Stream dataStream = request.GetResponse().GetResponseStream())
+                // Get the stream containing content returned by the server.  
+                // The using block ensures the stream is automatically closed. 
+                using (Stream dataStream = request.GetResponse().GetResponseStream())
+                {
+                    // Open the stream using a StreamReader for easy access.  
+                    using (StreamReader reader = new StreamReader(dataStream))
                     {
-                        // Open the stream using a StreamReader for easy access.  
-                        using (StreamReader reader = new StreamReader(dataStream))
-                        {
-                            // Read the content.  
-                            string responseFromServer = reader.ReadToEnd();
-                            var responseObject = JsonConvert.DeserializeObject<dynamic>(responseFromServer);
-                            // The parsed reply is not returned; parsing only makes a non-JSON
-                            // reply throw before the success is logged.
-                            IntegrationLog.LogSuccess(_module, Logging.CallDirection.Outgoing, "DELETE", url, String.Empty, responseFromServer);
-                        }
+                        // Read the content.  
+                        string responseFromServer = reader.ReadToEnd();
+                        var responseObject = JsonConvert.DeserializeObject<dynamic>(responseFromServer);
+                        // The parsed reply is not returned; parsing only makes a non-JSON
+                        // reply throw before the success is logged.
+                        IntegrationLog.LogSuccess(_module, Logging.CallDirection.Outgoing, "DELETE", url, String.Empty, responseFromServer);
                     }
                 }
-                catch (WebException ex) when (ex.Response == null)
+            }
+            catch (WebException ex) when (ex.Response == null)
+            {
+                // No reply was received, such as a connection failure.
+                IntegrationLog.LogFailure(_module, Logging.CallDirection.Outgoing, "DELETE", url, String.Empty, null);
+                throw new IntegrationException(ex.Message, ex);
+            }
+            catch (WebException ex)
+            {
+                using (Stream dataStream = ex.Response.GetResponseStream())
                 {
-                    // No reply was received, such as a connection failure.
-                    IntegrationLog.LogFailure(_module, Logging.CallDirection.Outgoing, "DELETE", url, String.Empty, null);
-                    throw new IntegrationException(ex.Message, ex);
-                }
-                catch (WebException ex)
-                {
-                    using (Stream dataStream = ex.Response.GetResponseStream())
+                    // Open the stream using a StreamReader for easy access.  
+                    using (StreamReader reader = new StreamReader(dataStream))
                     {
-                        // Open the stream using a StreamReader for easy access.  
-                        using (StreamReader reader = new StreamReader(dataStream))
-                        {
-                            // Read the content.  
-                            string responseFromServer = reader.ReadToEnd();
-                            IntegrationLog.LogFailure(_module, Logging.CallDirection.Outgoing, "DELETE", url, String.Empty, responseFromServer);
-                            var responseObject = JsonConvert.DeserializeObject<dynamic>(responseFromServer);
-                            this.ProcessError(responseObject);
-                            return;
-                        }
+                        // Read the content.  
+                        string responseFromServer = reader.ReadToEnd();
+                        IntegrationLog.LogFailure(_module, Logging.CallDirection.Outgoing, "DELETE", url, String.Empty, responseFromServer);
+                        var responseObject = JsonConvert.DeserializeObject<dynamic>(responseFromServer);
+                        this.ProcessError(responseObject);
+                        return;
                     }
                 }
             }
