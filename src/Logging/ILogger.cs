@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 namespace CALRIBEX.LANVARO.Integration.Logging
 {
     /// <summary>

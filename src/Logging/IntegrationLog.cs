@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using CALRIBEX.LANVARO.Model;
 using CALRIBEX.LANVARO.Model.Attribute;
 
@@ -14,7 +13,7 @@ namespace CALRIBEX.LANVARO.Integration.Logging
         {
             // Deletes entries one at a time through EntityHelper, so per-entity delete handling
             // runs for each row; the query result is enumerated while deleting.
-            foreach (var log in EntityStore.Query<IntegrationLog>().Select(i => i))
+            foreach (var log in EntityStore.Query<IntegrationLog>())
                 EntityHelper.Delete(log);
         }
 
