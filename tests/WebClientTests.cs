@@ -79,10 +79,7 @@ namespace CALRIBEX.LANVARO.Integration.Tests
             Assert.Equal(notFound, Assert.Throws<IntegrationException>(() => client.Get(url)).Message);
             Assert.Equal(notFound, Assert.Throws<IntegrationException>(() => client.Delete(url)).Message);
 
-            var logs = EntityStore.Query<IntegrationLog>().ToList();
-            Assert.Equal(new[] { "POST", "PUT", "GET", "DELETE" }, logs.Select(l => l.Method));
-            Assert.All(logs, l => Assert.Equal(ResultStatus.Failure, l.Status));
-            Assert.All(logs, l => Assert.StartsWith("{\"errors\":{\"title\":", l.Response));
+            AssertEachVerbLoggedFailure(response => Assert.StartsWith("{\"errors\":{\"title\":", response));
         }
 
         [Fact]
@@ -97,10 +94,7 @@ namespace CALRIBEX.LANVARO.Integration.Tests
             Assert.ThrowsAny<JsonException>(() => client.Get(url));
             Assert.ThrowsAny<JsonException>(() => client.Delete(url));
 
-            var logs = EntityStore.Query<IntegrationLog>().ToList();
-            Assert.Equal(new[] { "POST", "PUT", "GET", "DELETE" }, logs.Select(l => l.Method));
-            Assert.All(logs, l => Assert.Equal(ResultStatus.Failure, l.Status));
-            Assert.All(logs, l => Assert.StartsWith("<h1>", l.Response));
+            AssertEachVerbLoggedFailure(response => Assert.StartsWith("<h1>", response));
         }
 
         [Fact]
@@ -114,10 +108,15 @@ namespace CALRIBEX.LANVARO.Integration.Tests
             Assert.IsType<WebException>(Assert.Throws<IntegrationException>(() => client.Get(url)).InnerException);
             Assert.IsType<WebException>(Assert.Throws<IntegrationException>(() => client.Delete(url)).InnerException);
 
+            AssertEachVerbLoggedFailure(response => Assert.Null(response));
+        }
+
+        static void AssertEachVerbLoggedFailure(Action<string> assertResponse)
+        {
             var logs = EntityStore.Query<IntegrationLog>().ToList();
             Assert.Equal(new[] { "POST", "PUT", "GET", "DELETE" }, logs.Select(l => l.Method));
             Assert.All(logs, l => Assert.Equal(ResultStatus.Failure, l.Status));
-            Assert.All(logs, l => Assert.Null(l.Response));
+            Assert.All(logs, l => assertResponse(l.Response));
         }
     }
 }
